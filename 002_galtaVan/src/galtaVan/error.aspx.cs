@@ -1,0 +1,55 @@
+namespace galtaVan
+{
+	using System;
+	using System.Web;
+	using System.Web.UI.WebControls;
+	using System.Web.UI.HtmlControls;
+
+	/// <summary>
+	///		Shows the error message passed in the query string.
+	/// </summary>
+	public partial class error : System.Web.UI.Page
+	{
+
+	
+
+		protected void Page_Load(object sender, System.EventArgs e)
+		{
+			string errMsg=null;
+			// A missing "err" key falls back to the generic message; an empty value is still shown
+			// as is.
+			if(Request.QueryString.Get("err")!=null)
+			{
+				errMsg=Request.QueryString.Get("err");
+			}	
+			else		
+			{
+				errMsg="Unknown error. Please contact Chat Administrator.";
+			}
+				
+			// The query value is HTML-encoded before display, so markup or script in "err" shows
+			// as literal text rather than being rendered into the page.
+			lblErrorMsg.Text=HttpUtility.HtmlEncode(errMsg);
+		}
+
+		#region Web Form Designer generated code
+		override protected void OnInit(EventArgs e)
+		{
+			//
+			// CODEGEN: This call is required by the ASP.NET Web Form Designer.
+			//
+			InitializeComponent();
+			base.OnInit(e);
+		}
+		
+		/// <summary>
+		///		Required method for Designer support - do not modify
+		///		the contents of this method with the code editor.
+		/// </summary>
+		private void InitializeComponent()
+		{    
+
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,69 @@
+using System;
+using System.Collections;
+using System.Linq;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Text;
+
+    public partial class printRoom : System.Web.UI.Page
+    {
+        protected string roomId;
+        protected string userId;
+        protected string roomName;
+        protected galtaVan.xmlLib xlib = new galtaVan.xmlLib();
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            if (Request.QueryString.Get("rid") != null)
+                roomId = Request.QueryString.Get("rid");
+            if (Request.QueryString.Get("uid") != null)
+                userId = Request.QueryString.Get("uid");
+			if (Request.QueryString.Get("rname") != null)
+				roomName = Request.QueryString.Get("rname");
+                
+            DataBind();
+        }
+        public string getRoomMsg()
+        {
+            string msgDir = System.IO.Path.GetFullPath(Context.Request.PhysicalApplicationPath + "amData/msg/");
+            string roomFile = System.IO.Path.GetFullPath(msgDir + roomId.Trim() +".xml");
+            System.Collections.ArrayList msgArray;
+            if (roomFile.StartsWith(msgDir, StringComparison.OrdinalIgnoreCase))
+                msgArray = xlib.getAllMessages(roomFile, userId);
+            else
+                msgArray = new System.Collections.ArrayList();
+
+            StringBuilder s = new StringBuilder();
+            s.Append("<input type='button' id='btnPrint' value='Print' onclick='printMsg()'><br>");
+            s.Append("Room: <b>" + HttpUtility.HtmlEncode(roomName) + "</b><br>");
+            s.Append("Date: " + DateTime.Now.ToString() + "<br>");
+            s.Append("----------------------------------------------------------<br>");
+            string mm,myString,myImg,mySmiley;
+            int delimPos;
+
+            foreach(string myMsg in msgArray) 
+            {
+                mm = myMsg;
+                for (int i=0;i<myMsg.Length;i++)
+                {
+               
+                    delimPos = mm.IndexOf("#", 0);
+                    if (delimPos >= 0)
+                    {
+                        if (delimPos == 0) myString = "";
+                        else myString = mm.Substring(0,delimPos);
+                        mySmiley = mm.Substring(delimPos + 1,2);
+                        myImg = mm.Substring(delimPos + 4);
+                        mm = myString + "<img src='../amPics/img/emot/emot" + mySmiley + ".gif'>" + myImg;
+                    }
+                    else i = myMsg.Length;
+                }
+                s.Append(mm + "<br>");  
+            }
+            return s.ToString();
+        }
+}
