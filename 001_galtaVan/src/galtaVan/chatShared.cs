@@ -11,6 +11,16 @@ using System.Xml;
 namespace galtaVan
 {
     /// <summary>
+    /// Results of chatShared.doRegister
+    /// </summary>
+    public enum chatStates
+    {
+        valOk = 0,
+        valEmpty = 1,
+        valTaken = 2
+    }
+
+    /// <summary>
     /// Shared chat operations: setup, registration, login, rooms and messages
     /// </summary>
     public class chatShared

@@ -1,4 +1,4 @@
-<%@ Page language="C#" CodeFile="setup.aspx.cs" Inherits="galtaVan.setup" %>
+<%@ Page language="C#" CodeBehind="setup.aspx.cs" Inherits="galtaVan.setup" %>
 <!DOCTYPE HTML PUBLIC "-//W3C//DTD HTML 4.0 Transitional//EN" >
 <HTML>
 	<HEAD>

@@ -4,18 +4,21 @@ namespace galtaVan
 	using System.Web;
 	using System.Web.UI.WebControls;
 	using System.Web.UI.HtmlControls;
+	using System.Configuration;
+	using System.Collections.Specialized;
 
 	/// <summary>
 	///		Shows the error message passed in the query string.
 	/// </summary>
 	public partial class error : System.Web.UI.Page
 	{
-
-	
+		protected System.Web.UI.WebControls.Label lblErrorMsg;
 
 		protected void Page_Load(object sender, System.EventArgs e)
 		{
 			string errMsg=null;
+			NameValueCollection appSettings = ConfigurationSettings.AppSettings;
+			string adminEmail=appSettings.Get("AdminEmail");
 			// A missing "err" key falls back to the generic message; an empty value is still shown
 			// as is.
 			if(Request.QueryString.Get("err")!=null)
@@ -29,7 +32,8 @@ namespace galtaVan
 				
 			// The query value is HTML-encoded before display, so markup or script in "err" shows
 			// as literal text rather than being rendered into the page.
-			lblErrorMsg.Text=HttpUtility.HtmlEncode(errMsg);
+			lblErrorMsg.Text=HttpUtility.HtmlEncode(errMsg) +'\r' + '\n' +'\r' + '\n';
+			lblErrorMsg.Text=lblErrorMsg.Text + "Please email administrator " + adminEmail + " to report the problem";
 		}
 
 		#region Web Form Designer generated code

@@ -1,4 +1,4 @@
-<%@ Page language="c#" Inherits="galtaVan.createRooms" CodeFile="createRooms.aspx.cs" %>
+<%@ Page language="c#" Inherits="galtaVan.createRooms" CodeBehind="createRooms.aspx.cs" %>
 <!DOCTYPE HTML PUBLIC "-//W3C//DTD HTML 4.0 Transitional//EN" >
 <HTML>
 	<HEAD>

@@ -1,4 +1,4 @@
-<%@ Page Language="c#" Inherits="galtaVan.error" CodeFile="error.aspx.cs" %>
+<%@ Page Language="c#" Inherits="galtaVan.error" CodeBehind="error.aspx.cs" %>
 <!DOCTYPE HTML PUBLIC "-//W3C//DTD HTML 4.0 Transitional//EN" >
 <HTML>
 	<HEAD>

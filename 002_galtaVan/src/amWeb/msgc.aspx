@@ -1,4 +1,4 @@
-<%@ Page language="c#" Inherits="amWeb_msgc" CodeFile="msgc.aspx.cs" %>
+<%@ Page language="c#" Inherits="amWeb_msgc" CodeBehind="msgc.aspx.cs" %>
 
 <!DOCTYPE html PUBLIC "-//W3C//DTD XHTML 1.0 Transitional//EN" "http://www.w3.org/TR/xhtml1/DTD/xhtml1-transitional.dtd">
 

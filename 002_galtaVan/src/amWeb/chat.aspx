@@ -1,4 +1,4 @@
-<%@ Page Language="C#" CodeFile="chat.aspx.cs" Inherits="galtaVan.chat" %>
+<%@ Page Language="C#" CodeBehind="chat.aspx.cs" Inherits="galtaVan.chat" %>
 <!DOCTYPE HTML PUBLIC "-//W3C//DTD HTML 4.0 Transitional//EN">
 <HTML>
 	<HEAD>

@@ -1,8 +1,10 @@
-<%@ Page Language="c#" Inherits="galtaVan.amWeb.clean" CodeFile="clean.aspx.cs" %>
+<%@ Page language="c#" Inherits="galtaVan.logoff" CodeBehind="logoff.aspx.cs" %>
 <!DOCTYPE HTML PUBLIC "-//W3C//DTD HTML 4.0 Transitional//EN" >
 <HTML>
-	<body >
-	
+	<HEAD>
+		<title>Logoff</title>
+	</HEAD>
+	<body>
 		<form id="Form1" method="post" runat="server">
 		</form>
 	</body>

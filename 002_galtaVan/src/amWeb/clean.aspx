@@ -1,10 +1,8 @@
-<%@ Page language="c#" Inherits="galtaVan.logoff" CodeFile="logoff.aspx.cs" %>
+<%@ Page Language="c#" Inherits="galtaVan.amWeb.clean" CodeBehind="clean.aspx.cs" %>
 <!DOCTYPE HTML PUBLIC "-//W3C//DTD HTML 4.0 Transitional//EN" >
 <HTML>
-	<HEAD>
-		<title>Logoff</title>
-	</HEAD>
-	<body>
+	<body >
+	
 		<form id="Form1" method="post" runat="server">
 		</form>
 	</body>

@@ -1,0 +1,1 @@
+<%@ Application Inherits="galtaVan.global" Language="C#" %>

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" CodeBehind="adminMgr.aspx.cs" Inherits="admin_adminMgr" %>
