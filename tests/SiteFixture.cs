@@ -17,6 +17,7 @@ namespace galtaVan.Tests
     public class SiteFixture : IDisposable
     {
         public readonly string Site;
+        public readonly string SiteName;
         public readonly string BaseUrl;
         private readonly Process server;
 
@@ -35,22 +36,44 @@ namespace galtaVan.Tests
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            BaseUrl = "http://localhost:" + port + "/galtaVan/amWeb/";
+            SiteName = "http://localhost:" + port;
+            BaseUrl = SiteName + "/galtaVan/amWeb/";
 
             server = Process.Start(new ProcessStartInfo("bash", Path.Combine(repo, "start.sh") + " " + Site + " " + port)
                 { UseShellExecute = false, RedirectStandardOutput = true });
             for (int i = 0; i < 240; i++)
             {
-                try { if (new Browser(this).Get("error.aspx").Contains("Please email")) return; }
+                try { if (new Browser(this).Get("error.aspx").Contains("Please email")) break; }
                 catch (WebException) { }
                 Thread.Sleep(1000);
             }
-            throw new Exception("the site did not start");
+            if (!FirstSetup(new Browser(this)).Contains("Configuration updated."))
+                throw new Exception("the site did not start");
         }
+
+        public string Data(string file) { return Site + "/amData/" + file; }
+
+        public string Config(string key) { return new xmlLib().getConfigValue(key, Data("seed/config.config")); }
 
         public void SetConfig(string key, string value)
         {
-            new xmlLib().updateConfigValue(key, value, Path.Combine(Site, "amData/seed/config.config"));
+            new xmlLib().updateConfigValue(key, value, Data("seed/config.config"));
+        }
+
+        /// The admin's first setup through adminMgr.aspx and setup.aspx; the site's own URL is its siteName.
+        public string FirstSetup(Browser admin)
+        {
+            admin.Get("adminMgr.aspx");
+            return admin.Post("btnUpdateConfig", "txtSiteName", SiteName,
+                "txtPass", "secret", "txtMaxRoomTime", "60", "txtGenClean", "30");
+        }
+
+        /// A public room made as createrooms.aspx makes it; returns its id.
+        public string NewRoom(string name)
+        {
+            string rid = new xmlLib().createRoom(name, Data("seed/rooms.config"), "admin", "", false);
+            new fileManager().createRoomFile(name, Data("msg/" + rid + ".xml"), "admin", false);
+            return rid;
         }
 
         private static void Copy(string from, string to)
@@ -91,20 +114,35 @@ namespace galtaVan.Tests
             return Send(new Uri(new Uri(site.BaseUrl), page).ToString(), null);
         }
 
-        /// Posts the last page's form with its hidden fields, the given fields and the button pressed.
+        /// Posts the last page's form as a browser would, with the given fields changed and the button pressed.
         public string Post(string button, params string[] fields)
         {
-            var data = new StringBuilder();
-            foreach (Match m in Regex.Matches(Page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
-                data.Append(m.Groups[1].Value + "=" + Uri.EscapeDataString(WebUtility.HtmlDecode(m.Groups[2].Value)) + "&");
+            var values = new Dictionary<string, string>();
+            foreach (Match m in Regex.Matches(Page, "<input ([^>]*)>"))
+            {
+                string type = Attr(m.Value, "type"), name = Attr(m.Value, "name");
+                if (name != null && (type == "hidden" || type == "text" || type == "password" || m.Value.Contains("checked")))
+                    values[name] = Attr(m.Value, "value") ?? "";
+            }
+            foreach (Match m in Regex.Matches(Page, "<select [^>]*name=\"([^\"]+)\"[^>]*>\\s*<option selected=\"selected\" value=\"([^\"]*)\""))
+                values[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
             for (int i = 0; i + 1 < fields.Length; i += 2)
-                data.Append(fields[i] + "=" + Uri.EscapeDataString(fields[i + 1]) + "&");
+                values[fields[i]] = fields[i + 1];
             if (button.StartsWith("$"))
-                data.Append("__EVENTTARGET=" + button.Substring(1));
+                values["__EVENTTARGET"] = button.Substring(1);
             else
-                data.Append(button + "=go");
-            string action = WebUtility.HtmlDecode(Regex.Match(Page, "<form[^>]*action=\"([^\"]*)\"").Groups[1].Value);
+                values[button] = "go";
+            var data = new StringBuilder();
+            foreach (var v in values)
+                data.Append(v.Key + "=" + Uri.EscapeDataString(v.Value) + "&");
+            string action = Attr(Regex.Match(Page, "<form [^>]*>").Value, "action");
             return Send(new Uri(new Uri(Url), action).ToString(), data.ToString());
+        }
+
+        private static string Attr(string tag, string name)
+        {
+            Match m = Regex.Match(tag, "\\s" + name + "=\"([^\"]*)\"");
+            return m.Success ? WebUtility.HtmlDecode(m.Groups[1].Value) : null;
         }
 
         private string Send(string url, string form)

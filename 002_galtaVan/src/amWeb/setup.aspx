@@ -119,7 +119,7 @@
                <br />
                 <asp:RegularExpressionValidator ID="rgUsername" ControlToValidate="txtUser"  ErrorMessage="Username error"  ValidationExpression="[a-zA-Z0-9_\s]{1,12}" Display="Dynamic" Runat="server" />
                 <asp:RegularExpressionValidator ID="rgPassword" ControlToValidate="txtPass"  ErrorMessage="Password error"  ValidationExpression="[a-zA-Z0-9_\s]{1,12}" Display="Dynamic" Runat="server" />
-                <asp:RegularExpressionValidator ID="rgSite" ControlToValidate="txtSiteName"  ErrorMessage="Site name error"  ValidationExpression="http(s)?://([\w-]+\.)+[\w-]+(/[\w- ./?%&=]*)?" Display="Dynamic" Runat="server" />&nbsp;
+                <asp:RegularExpressionValidator ID="rgSite" ControlToValidate="txtSiteName"  ErrorMessage="Site name error"  ValidationExpression="http(s)?://([\w-]+\.)*[\w-]+(:\d+)?(/[\w- ./?%&=]*)?" Display="Dynamic" Runat="server" />&nbsp;
                  <asp:RegularExpressionValidator ID="rgDir" ControlToValidate="txtDirName"  ErrorMessage="Virtual Dir name error"  ValidationExpression="[a-zA-Z0-9_\s]{1,20}" Display="Dynamic" Runat="server" />&nbsp;
                 <asp:RegularExpressionValidator ID="rgColor" ControlToValidate="txtDColor"  ErrorMessage="Default color error"  ValidationExpression="[A-Fa-f0-9_#\s]{1,7}" Display="Dynamic" Runat="server" />
                 <asp:RangeValidator ID="rgInactive" ControlToValidate="txtMaxRoomTime"  ErrorMessage="Range time invalid" MaximumValue="9999999" MinimumValue="1" Type="Integer"
