@@ -5,37 +5,10 @@ using Xunit;
 namespace galtaVan.Tests
 {
     /// <summary>
-    /// The rules under the admin's jobs, on a data folder of its own: seed config, rooms and room files.
+    /// The rules under the admin's jobs.
     /// </summary>
-    public class RoomRulesTests : IDisposable
+    public class RoomRulesTests : DataFolder
     {
-        protected readonly string dataDir = Path.Combine(Path.GetTempPath(), "galtaVanData" + Guid.NewGuid().ToString("N")) + "/";
-        protected readonly string roomsFile, configFile;
-        protected readonly xmlLib xlib = new xmlLib();
-        protected readonly fileManager fm = new fileManager();
-
-        public RoomRulesTests()
-        {
-            Directory.CreateDirectory(dataDir + "seed");
-            Directory.CreateDirectory(dataDir + "msg/msgArchive");
-            roomsFile = dataDir + "seed/rooms.config";
-            configFile = dataDir + "seed/config.config";
-            string repo = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(repo, "start.sh")))
-                repo = Path.GetDirectoryName(repo.TrimEnd('/'));
-            File.Copy(Path.Combine(repo, "002_galtaVan/src/amData/seed/config.config"), configFile);
-            fm.createRoomsFile(roomsFile);
-        }
-
-        public void Dispose() { Directory.Delete(dataDir, true); }
-
-        protected string Room(string name, string owner = "admin", string rid = "", bool isPrivate = false)
-        {
-            rid = xlib.createRoom(name, roomsFile, owner, rid, isPrivate);
-            fm.createRoomFile(name, dataDir + "msg/" + rid + ".xml", owner, isPrivate);
-            return rid;
-        }
-
         [Fact]
         public void CreateRoomRefusesATakenNameAndUsesAGivenId()
         {

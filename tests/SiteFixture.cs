@@ -23,9 +23,7 @@ namespace galtaVan.Tests
 
         public SiteFixture()
         {
-            string repo = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(repo, "start.sh")))
-                repo = Path.GetDirectoryName(repo.TrimEnd('/'));
+            string repo = Repo();
             Site = Path.Combine(Path.GetTempPath(), "galtaVanSite" + Guid.NewGuid().ToString("N"));
             Copy(Path.Combine(repo, "002_galtaVan/src"), Site);
             foreach (string f in Directory.GetFiles(Path.Combine(Site, "amData"), "*.*", SearchOption.AllDirectories))
@@ -49,6 +47,15 @@ namespace galtaVan.Tests
             }
             if (!FirstSetup(new Browser(this)).Contains("Configuration updated."))
                 throw new Exception("the site did not start");
+        }
+
+        /// The checkout's root folder, the one that holds start.sh.
+        public static string Repo()
+        {
+            string repo = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(repo, "start.sh")))
+                repo = Path.GetDirectoryName(repo.TrimEnd('/'));
+            return repo;
         }
 
         public string Data(string file) { return Site + "/amData/" + file; }

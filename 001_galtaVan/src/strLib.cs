@@ -172,12 +172,20 @@ public class strLib
 
         // Start decrypting.
        
-        int decryptedByteCount = cryptoStream.Read(plainTextBytes,
+        int decryptedByteCount;
+        try
+        {
+            decryptedByteCount = cryptoStream.Read(plainTextBytes,
                                                    0, 
                                                    plainTextBytes.Length);
 
-        memoryStream.Close();
-        cryptoStream.Close();
+            memoryStream.Close();
+            cryptoStream.Close();
+        }
+        catch (CryptographicException)
+        {
+            return "error";
+        }
 
         string plainText = System.Text.Encoding.UTF8.GetString(plainTextBytes, 
                                                                0, 

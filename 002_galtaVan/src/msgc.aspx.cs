@@ -8,6 +8,8 @@ public partial class amWeb_msgc : System.Web.UI.Page
 	protected string message;
 	protected string fColor;
 	protected string dataDir;
+	protected string action;
+	protected string newRoom;
 
 	protected galtaVan.chatShared cls=new galtaVan.chatShared();
 
@@ -37,11 +39,24 @@ public partial class amWeb_msgc : System.Web.UI.Page
 		{
 			fColor=Request.QueryString.Get("fColor");
 		}
+		if(Request.QueryString.Get("action")!=null)
+		{
+			action=Request.QueryString.Get("action");
+		}
+		if(Request.QueryString.Get("newRoom")!=null)
+		{
+			newRoom=Request.QueryString.Get("newRoom");
+		}
 
 		if(message!=null && message.Length> 0)
 		{
 			message=message.Replace("%2B","+");
 			cls.doSend(userId,message,userRoom,dataDir,fColor,friendId,false,"",false);
+		}
+
+		if(action!=null && action.Length> 0)
+		{
+			cls.doUsrOptions(userRoom,userId,friendId,action,dataDir,newRoom);
 		}
 	}
 }

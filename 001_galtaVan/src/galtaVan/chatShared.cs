@@ -349,6 +349,23 @@ namespace galtaVan
             doc.Save(roomFile);
         }
 
+        //Removes the temporary rooms: the private rooms that everybody has left
+        public void cleanTmp(string dataDir)
+        {
+            string roomsFile = dataDir + "seed/rooms.config";
+            System.Collections.ArrayList rIds = xlib.readRooms(roomsFile, "rid", "");
+            System.Collections.ArrayList rPrivate = xlib.readRooms(roomsFile, "rprivate", "");
+
+            for (int i = 0; i < rIds.Count; i++)
+            {
+                string roomFile = dataDir + "msg/" + rIds[i] + ".xml";
+                if (rPrivate[i].ToString() == "True" && xlib.isRoomInactive(roomFile))
+                {
+                    xlib.deleteWholeRoom(roomFile, rIds[i].ToString(), roomsFile);
+                }
+            }
+        }
+
         public void doUsrOptions(string userRoom, string userId, string friend, string action, string dataDir, string newRoom)
         {
             string usersFile;

@@ -1,6 +1,6 @@
 <%@ Page LANGUAGE="C#" ENABLEVIEWSTATE="false" %>
 <script runat="server">
-	void Page_load(Object Src, EventArgs E) {
+	void Page_Load(Object Src, EventArgs E) {
 		galtaVan.chatShared chat_cls=new galtaVan.chatShared();
 		string dataDir=Context.Request.PhysicalApplicationPath+"amData/";
 		chat_cls.cleanTmp(dataDir);

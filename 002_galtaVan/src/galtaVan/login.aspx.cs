@@ -200,6 +200,10 @@ namespace galtaVan
 		private string getRoomData(int index, string @field)
 		{
 			ArrayList roomsArray = xlib.readRooms(roomsFile, @field, dataDir); 
+			//The room list hides the private rooms: skip them
+			ArrayList roomIds = xlib.readRooms(roomsFile, "rid", dataDir);
+			for (int i = 0; i <= index; i++)
+				if (roomIds[i].ToString().Length > 4 && roomIds[i].ToString().Substring(0, 4) == "PRIV") index++;
 			return roomsArray[index].ToString();
 		}
 		public string writeCSS()
