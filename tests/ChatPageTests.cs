@@ -75,6 +75,7 @@ namespace galtaVan.Tests
         public void RegisterSavesTheUserAndRefusesATakenName()
         {
             string name = Unique("reg");
+            site.NewRoom(Unique("Room"));
             Get("login.aspx");
             string page = user.Post("$btnRegLabel");
             Assert.Contains("txtNewuserid", page);

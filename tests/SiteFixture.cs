@@ -38,7 +38,7 @@ namespace galtaVan.Tests
             BaseUrl = SiteName + "/galtaVan/amWeb/";
 
             server = Process.Start(new ProcessStartInfo("bash", Path.Combine(repo, "start.sh") + " " + Site + " " + port)
-                { UseShellExecute = false, RedirectStandardOutput = true });
+                { UseShellExecute = false });
             for (int i = 0; i < 240; i++)
             {
                 try { if (new Browser(this).Get("error.aspx").Contains("Please email")) break; }
@@ -131,8 +131,6 @@ namespace galtaVan.Tests
                 if (name != null && (type == "hidden" || type == "text" || type == "password" || m.Value.Contains("checked")))
                     values[name] = Attr(m.Value, "value") ?? "";
             }
-            foreach (Match m in Regex.Matches(Page, "<select [^>]*name=\"([^\"]+)\"[^>]*>\\s*<option selected=\"selected\" value=\"([^\"]*)\""))
-                values[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
             for (int i = 0; i + 1 < fields.Length; i += 2)
                 values[fields[i]] = fields[i + 1];
             if (button.StartsWith("$"))
