@@ -130,8 +130,7 @@ namespace galtaVan.Tests
         public void GeneralCleanArchivesIdleRooms()
         {
             string pub = RoomWith("ann"), priv = "PRIV" + Unique("");
-            new xmlLib().createRoom(priv, site.Data("seed/rooms.config"), "bob", priv, true);
-            new fileManager().createRoomFile(priv, site.Data("msg/" + priv + ".xml"), "bob", true);
+            DataFolder.MakeRoom(site.Data(""), priv, "bob", priv, true);
             string old = DateTime.Now.AddHours(-2).ToString();
             SetAttribute(site.Data("msg/" + pub + ".xml"), "/room", "rtimestamp", old);
             SetAttribute(site.Data("msg/" + priv + ".xml"), "/room", "rtimestamp", old);

@@ -27,8 +27,14 @@ namespace galtaVan.Tests
 
         protected string Room(string name, string owner = "admin", string rid = "", bool isPrivate = false)
         {
-            rid = xlib.createRoom(name, roomsFile, owner, rid, isPrivate);
-            fm.createRoomFile(name, dataDir + "msg/" + rid + ".xml", owner, isPrivate);
+            return MakeRoom(dataDir, name, owner, rid, isPrivate);
+        }
+
+        /// A room made as createrooms.aspx makes it, in the data folder given; returns its id.
+        public static string MakeRoom(string dataDir, string name, string owner = "admin", string rid = "", bool isPrivate = false)
+        {
+            rid = new xmlLib().createRoom(name, dataDir + "seed/rooms.config", owner, rid, isPrivate);
+            new fileManager().createRoomFile(name, dataDir + "msg/" + rid + ".xml", owner, isPrivate);
             return rid;
         }
     }

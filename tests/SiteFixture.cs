@@ -75,12 +75,10 @@ namespace galtaVan.Tests
                 "txtPass", "secret", "txtMaxRoomTime", "60", "txtGenClean", "30");
         }
 
-        /// A public room made as createrooms.aspx makes it; returns its id.
+        /// A public room of the admin's; returns its id.
         public string NewRoom(string name)
         {
-            string rid = new xmlLib().createRoom(name, Data("seed/rooms.config"), "admin", "", false);
-            new fileManager().createRoomFile(name, Data("msg/" + rid + ".xml"), "admin", false);
-            return rid;
+            return DataFolder.MakeRoom(Data(""), name);
         }
 
         private static void Copy(string from, string to)
