@@ -42,6 +42,12 @@ namespace galtaVan.Tests
             Assert.Equal("forbid", cls.checkLogin("carl", "pw", usersFile));
             xlib.setUserStatus("ann", usersFile, "forbid");
             Assert.Equal("forbid", cls.checkLogin("bob", "pw", usersFile));
+
+            cls.doRegister("dan", "pw", "d@b.c", usersFile, "4.4.4.4");
+            cls.doRegister("eve", "pw", "e@b.c", usersFile, "4.4.4.4");
+            Assert.Equal("ok", cls.checkLogin("dan", "pw", usersFile));
+            xlib.setUserStatus("eve", usersFile, "forbid");
+            Assert.Equal("forbid", cls.checkLogin("dan", "pw", usersFile));
         }
 
         [Fact]

@@ -157,7 +157,7 @@ namespace galtaVan
                 string xmlIP = selectedNode["IP"].InnerText.ToString();
 
                 //Verify if that IP has any forbidden users
-                XmlNode selectedIPNode = rootNode.SelectSingleNode("descendant::user[IP=" + xpathLiteral(xmlIP) + "]");
+                XmlNode selectedIPNode = rootNode.SelectSingleNode("descendant::user[IP=" + xpathLiteral(xmlIP) + " and ustatus='forbid']");
                 if (selectedIPNode != null)
                 {
                     string ipUsrStatus = selectedIPNode["ustatus"].InnerText.ToString();
