@@ -124,11 +124,6 @@ namespace galtaVan
             }
 
 
-            if (!IsPostBack)
-            {
-                displayAllRooms(dataDir + "seed/rooms.config", userRoom, userId);
-            }
-
             ButtonGo.Attributes["onclick"] = "sendMsg('')";
             ButtonLogoff.Attributes["onclick"] = "doLogoff()";
             ButtonCreateRoom.Attributes["onclick"] = "createPrivateRoom()";
@@ -143,7 +138,10 @@ namespace galtaVan
 
 
             if(!IsPostBack)
+            {
                 this.DataBind();
+                displayAllRooms(dataDir + "seed/rooms.config", userRoom, userId);
+            }
 
         }
 
