@@ -62,6 +62,8 @@ namespace galtaVan.Tests
 
             Assert.Equal("Room name taken. Please choose a different one", Message(admin.Post("btnCreateRoom", "txtRoomName", "Garden")));
             Assert.Equal("Enter Room Name - max 30 characters.", Message(admin.Post("btnCreateRoom", "txtRoomName", "")));
+            admin.Post("btnCreateRoom", "txtRoomName", "Tea & Co");
+            Assert.Equal(-1, xlib.readRooms(site.Data("seed/rooms.config"), "rname", "").IndexOf("Tea & Co"));
         }
 
         [Fact]

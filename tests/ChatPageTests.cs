@@ -38,6 +38,15 @@ namespace galtaVan.Tests
             return name;
         }
 
+        /// Logs the browser in through login.aspx, whose session then holds the user's id.
+        private string LogIn(string name)
+        {
+            Register(name);
+            Get("login.aspx");
+            Assert.Contains(LicenceError, user.Post("btnLogin", "txtUserid", name, "txtPassword", "pw"));
+            return name;
+        }
+
         private string RoomWith(params string[] users)
         {
             string rid = site.NewRoom(Unique("Room"));
@@ -84,7 +93,7 @@ namespace galtaVan.Tests
 
             Assert.Contains(LicenceError, user.Post("btnRegister", "txtNewuserid", name, "txtNewpassword", "pw", "txtNewemail", "r@example.com"));
             Assert.Equal("ok", cls.checkLogin(name, "pw", site.Data("seed/users.config")));
-            Assert.Contains("<name>" + name + "</name>\n    <pass>pw</pass>\n    <ustatus>active</ustatus>\n    <IP>127.0.0.1</IP>\n    <email>r@example.com</email>",
+            Assert.Matches("<name>" + name + "</name>\n    <pass>pbkdf2:[^<]+</pass>\n    <ustatus>active</ustatus>\n    <IP>127.0.0.1</IP>\n    <email>r@example.com</email>",
                 File.ReadAllText(site.Data("seed/users.config")));
 
             Get("login.aspx");
@@ -145,9 +154,11 @@ namespace galtaVan.Tests
         }
 
         [Fact]
-        public void ChatPageEndsOnTheLicenceError()
+        public void ChatPageTakesOnlyTheLoggedInUserAndEndsOnTheLicenceError()
         {
             string rid = RoomWith();
+            Assert.Contains("user parameter missing or not logged in.", Get("chat.aspx", "ctype", "", "rid", rid, "rname", "Room", "uid", "ann"));
+            LogIn("ann");
             Assert.Contains(LicenceError, Get("chat.aspx", "ctype", "", "rid", rid, "rname", "Room", "uid", "ann"));
         }
 
@@ -155,6 +166,8 @@ namespace galtaVan.Tests
         public void SendAddsPublicAndPrivateMessages()
         {
             string rid = RoomWith("ann", "bob");
+            LogIn("ann");
+            Get("msgc.aspx", "uid", "bob", "roomMsg", rid, "msg", "not bob", "fColor", "#ff0000");
             Get("msgc.aspx", "uid", "ann", "roomMsg", rid, "msg", "hello all", "fColor", "#ff0000");
             Get("msgc.aspx", "uid", "ann", "roomMsg", rid, "msg", "psst", "fColor", "#ff0000", "friend", "bob");
             Get("msgc.aspx", "uid", "ann", "roomMsg", rid, "msg", "", "fColor", "#ff0000");
@@ -170,12 +183,13 @@ namespace galtaVan.Tests
         {
             string eve = Register(Unique("eve"), "10.9.9.2");
             string rid = RoomWith("ann", "bob", eve), other = RoomWith();
+            LogIn("ann");
             Get("msgc.aspx", "uid", "ann", "roomMsg", rid, "friend", "bob", "action", "ignore");
             Assert.Contains("<ignoredBy user=\"bob\">ann</ignoredBy>", RoomFile(rid));
             Get("msgc.aspx", "uid", "ann", "roomMsg", rid, "friend", "bob", "action", "uignore");
             Assert.DoesNotContain("<ignoredBy", RoomFile(rid));
 
-            Get("msgc.aspx", "uid", "admin", "roomMsg", rid, "friend", eve, "action", "forbid");
+            Get("msgc.aspx", "uid", "ann", "roomMsg", rid, "friend", eve, "action", "forbid");
             Assert.Contains("<uid>" + eve + "</uid>\n      <ustatus>forbid</ustatus>", RoomFile(rid));
             Assert.Equal("forbid", cls.checkLogin(eve, "pw", site.Data("seed/users.config")));
 
@@ -183,6 +197,7 @@ namespace galtaVan.Tests
             Assert.Contains("<msg user=\"ann\" friend=\"bob\"", RoomFile(rid));
             Assert.Contains("rinvite=\"yes\" newroom=\"PRIVann\"", RoomFile(rid));
 
+            LogIn("bob");
             Get("msgc.aspx", "uid", "bob", "roomMsg", rid, "action", "roomSwitch", "newRoom", other);
             Assert.Contains("<uid>bob</uid>\n      <ustatus>inactive</ustatus>", RoomFile(rid));
             Assert.Contains("<uid>bob</uid>\n      <ustatus>active</ustatus>", RoomFile(other));
@@ -191,7 +206,9 @@ namespace galtaVan.Tests
         [Fact]
         public void PrivateRoomIsCreatedAndHiddenFromTheLogin()
         {
-            string owner = Unique("pat"), rid = "PRIV" + Unique("");
+            string owner = LogIn(Unique("pat")), rid = "PRIV" + Unique("");
+            Get("createrooms.aspx", "private", "yes", "uid", "zed", "rid", rid);
+            Assert.False(File.Exists(site.Data("msg/" + rid + ".xml")));
             Get("createrooms.aspx", "private", "yes", "uid", owner, "rid", rid);
             Assert.Contains("<rid>" + rid + "</rid>\n    <rname>" + owner + " private room</rname>", File.ReadAllText(site.Data("seed/rooms.config")));
             Assert.Contains("private=\"True\" rowner=\"" + owner + "\"", RoomFile(rid));
@@ -207,6 +224,7 @@ namespace galtaVan.Tests
             doc.SelectSingleNode("//userInfo[uid='bob']/accesstm").InnerText = DateTime.Now.AddSeconds(-30).ToString();
             doc.Save(site.Data("msg/" + rid + ".xml"));
 
+            LogIn("ann");
             Get("clean.aspx", "source", "clean", "uid", "ann", "room", rid, "scope", "local");
             string room = RoomFile(rid);
             Assert.DoesNotContain("rtimestamp=\"nothing\"", room);
@@ -220,18 +238,24 @@ namespace galtaVan.Tests
             string rid = RoomWith("ann", "bob");
             cls.doSend("ann", "hi #12# all", rid, site.Data(""), "", "", false, "", false);
             cls.doSend("ann", "psst", rid, site.Data(""), "", "bob", false, "", false);
-            string page = Get("printRoom.aspx", "rid", rid, "uid", "carl", "rname", "Room & Co");
+            cls.doSend("ann", "we are #1", rid, site.Data(""), "", "", false, "", false);
+            string page = Get("printRoom.aspx", "rid", rid, "uid", "bob", "rname", "Room & Co");
             Assert.Contains("Room: <b>Room &amp; Co</b>", page);
             Assert.Contains("ann - hi <img src='../amPics/img/emot/emot12.gif'> all", page);
+            Assert.Contains("ann - we are #1", page);
             Assert.DoesNotContain("psst", page);
+            LogIn("bob");
             Assert.Contains("ann - psst", Get("printRoom.aspx", "rid", rid, "uid", "bob", "rname", "Room"));
         }
 
         [Fact]
         public void LogoffDisablesTheUserAndRemovesTheEmptyPrivateRoom()
         {
-            string rid = RoomWith("bob"), priv = "PRIV" + Unique("");
+            string rid = RoomWith("ann", "bob"), priv = "PRIV" + Unique("");
+            LogIn("bob");
             Get("createrooms.aspx", "private", "yes", "uid", "bob", "rid", priv);
+            Get("logoff.aspx", "uid", "ann", "room", rid, "pvroom", "");
+            Assert.Contains("<uid>ann</uid>\n      <ustatus>active</ustatus>", RoomFile(rid));
             Get("logoff.aspx", "uid", "bob", "room", rid, "pvroom", priv);
             Assert.EndsWith("/login.aspx", user.Url);
             Assert.Contains("<uid>bob</uid>\n      <ustatus>disabled</ustatus>", RoomFile(rid));
@@ -243,7 +267,9 @@ namespace galtaVan.Tests
         public void HealthCheckRemovesEmptyPrivateRooms()
         {
             string empty = "PRIV" + Unique(""), used = "PRIV" + Unique("");
+            LogIn("ann");
             Get("createrooms.aspx", "private", "yes", "uid", "ann", "rid", empty);
+            LogIn("bob");
             Get("createrooms.aspx", "private", "yes", "uid", "bob", "rid", used);
             cls.addUserToRoom("bob", used, site.Data(""));
 

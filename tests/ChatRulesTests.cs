@@ -26,6 +26,14 @@ namespace galtaVan.Tests
             Assert.Equal((int)chatStates.valEmpty, cls.doRegister("bob", "pw", "", usersFile, "1.1.1.1"));
             Assert.Equal((int)chatStates.valTaken, cls.doRegister("ann", "other", "x@b.c", usersFile, "2.2.2.2"));
             Assert.Equal("ok", cls.checkLogin("ann", "pw", usersFile));
+            Assert.DoesNotContain(">pw<", File.ReadAllText(usersFile));
+
+            var doc = new XmlDocument();
+            doc.Load(usersFile);
+            doc.SelectSingleNode("//user[name='ann']/pass").InnerText = "plain";
+            doc.Save(usersFile);
+            Assert.Equal("ok", cls.checkLogin("ann", "plain", usersFile));
+            Assert.Equal("noPass", cls.checkLogin("ann", "pw", usersFile));
         }
 
         [Fact]
@@ -61,6 +69,21 @@ namespace galtaVan.Tests
             Assert.Equal(new[] { "ann - hello" }, xlib.getAllMessages(roomFile, "carl").ToArray());
             Assert.Equal(new[] { "ann - hello", "ann - psst", "bob - re" }, xlib.getAllMessages(roomFile, "bob").ToArray());
             Assert.Null(xlib.getAllMessages(dataDir + "msg/none.xml", "bob"));
+        }
+
+        [Fact]
+        public void MessagesSentTogetherWithKeepAlivesAreAllKept()
+        {
+            string rid = Room("A"), roomFile = dataDir + "msg/" + rid + ".xml";
+            System.Threading.Tasks.Parallel.For(0, 4, t =>
+            {
+                for (int i = 0; i < 50; i++)
+                {
+                    cls.doSend("u" + t, "hi", rid, dataDir, "", "", false, "", false);
+                    xlib.doLocalClean("u" + t, roomFile);
+                }
+            });
+            Assert.Equal(200, xlib.getAllMessages(roomFile, "").Count);
         }
 
         [Fact]

@@ -34,6 +34,7 @@ public class strLib
 
           RNGCryptoServiceProvider rdmProvider = new RNGCryptoServiceProvider();
           rdmProvider.GetBytes(rdmBytes);
+          rdmProvider.Dispose();
 
           char[] rdmChars = new char[strLen];
           int charLen = characters.Length;
@@ -199,7 +200,7 @@ public class strLib
     {
         int strLen = strSource.Length;
 
-        byte[] stream = System.Text.Encoding.ASCII.GetBytes(strSource);
+        char[] stream = strSource.ToCharArray();
         
         int var = 0;
         for (int i = 0; i < strLen; i++)
@@ -211,9 +212,9 @@ public class strLib
             else
                 var -= 1;
 
-            stream[i] = Convert.ToByte(var);
+            stream[i] = Convert.ToChar(var);
         }
-        string strTest = System.Text.Encoding.ASCII.GetString(stream,0,stream.Length);
+        string strTest = new string(stream);
         return strTest;
     }
 

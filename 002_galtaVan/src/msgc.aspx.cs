@@ -21,6 +21,11 @@ public partial class amWeb_msgc : System.Web.UI.Page
 		{
 			userId=Request.QueryString.Get("uid");
 		}
+		//Only the user who logged in this session sends and acts
+		if(userId==null || userId!=(string)Session["uid"])
+		{
+			return;
+		}
 
 		if(Request.QueryString.Get("roomMsg")!=null)
 		{

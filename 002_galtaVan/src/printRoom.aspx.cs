@@ -20,7 +20,7 @@ using System.Text;
         {
             if (Request.QueryString.Get("rid") != null)
                 roomId = Request.QueryString.Get("rid");
-            if (Request.QueryString.Get("uid") != null)
+            if (Request.QueryString.Get("uid") != null && Request.QueryString.Get("uid") == (string)Session["uid"])
                 userId = Request.QueryString.Get("uid");
 			if (Request.QueryString.Get("rname") != null)
 				roomName = Request.QueryString.Get("rname");
@@ -52,7 +52,7 @@ using System.Text;
                 {
                
                     delimPos = mm.IndexOf("#", 0);
-                    if (delimPos >= 0)
+                    if (delimPos >= 0 && delimPos + 4 <= mm.Length)
                     {
                         if (delimPos == 0) myString = "";
                         else myString = mm.Substring(0,delimPos);

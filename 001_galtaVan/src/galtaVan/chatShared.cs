@@ -7,6 +7,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Xml;
+using System.Security.Cryptography;
 
 namespace galtaVan
 {
@@ -28,6 +29,10 @@ namespace galtaVan
         protected fileManager fm = new fileManager();
         protected xmlLib xlib = new xmlLib();
         protected chatReg rlib = new chatReg();
+        protected strLib strlib = new strLib();
+
+        //Held while a room file is loaded, changed and saved, so that no change overwrites another
+        internal static readonly object roomLock = new object();
         
         public chatShared()
         {
@@ -123,7 +128,7 @@ namespace galtaVan
             XmlNode newEmail = doc.CreateNode(XmlNodeType.Element, "email", "");
             
             newName.InnerText = userId;
-            newPass.InnerText = userPass;
+            newPass.InnerText = passHash(userPass, strlib.createRandomString(16));
             newStatus.InnerText = "active";
             newIP.InnerText = userIP;
             newEmail.InnerText = userEmail;
@@ -173,8 +178,8 @@ namespace galtaVan
                     return "forbid";
                 }
 
-                //Testing if the password for that username is correct
-                if (xmlPass == userPass)
+                //Testing if the password for that username is correct: a salted hash, or a plain password saved before hashing
+                if (xmlPass.StartsWith("pbkdf2:") ? xmlPass == passHash(userPass, xmlPass.Split(':')[1]) : xmlPass == userPass)
                 {
                     return "ok";
                 }
@@ -187,6 +192,13 @@ namespace galtaVan
             {
                 return "mustRegister";
             }
+        }
+
+        //The password's salted PBKDF2 hash, saved as pbkdf2:salt:hash
+        private string passHash(string userPass, string salt)
+        {
+            Rfc2898DeriveBytes hash = new Rfc2898DeriveBytes(userPass, System.Text.Encoding.UTF8.GetBytes(salt), 10000);
+            return "pbkdf2:" + salt + ":" + Convert.ToBase64String(hash.GetBytes(32));
         }
 
         public bool addUserToRoom(string userId, string roomId, string dataDir)
@@ -303,50 +315,53 @@ namespace galtaVan
         {
             string roomFile = dataDir + "msg/" + roomId + ".xml";
 
-            XmlDocument doc = new XmlDocument();
-            doc.Load(roomFile);
-            XmlNode rootNode = doc.DocumentElement;
-            XmlNode msgNode = rootNode.SelectSingleNode("//room/messages");
+            lock (roomLock)
+            {
+                XmlDocument doc = new XmlDocument();
+                doc.Load(roomFile);
+                XmlNode rootNode = doc.DocumentElement;
+                XmlNode msgNode = rootNode.SelectSingleNode("//room/messages");
             
 
-            XmlNode newMsg = doc.CreateNode(XmlNodeType.Element, "msg", "");
+                XmlNode newMsg = doc.CreateNode(XmlNodeType.Element, "msg", "");
 
-            XmlAttribute nameAtt = doc.CreateAttribute("user");
-            nameAtt.Value = userId;
-            newMsg.Attributes.Append(nameAtt);
+                XmlAttribute nameAtt = doc.CreateAttribute("user");
+                nameAtt.Value = userId;
+                newMsg.Attributes.Append(nameAtt);
 
-            XmlAttribute frindAtt = doc.CreateAttribute("friend");
-            frindAtt.Value = friendId;
-            newMsg.Attributes.Append(frindAtt);
+                XmlAttribute frindAtt = doc.CreateAttribute("friend");
+                frindAtt.Value = friendId;
+                newMsg.Attributes.Append(frindAtt);
             
-            XmlAttribute timeAtt= doc.CreateAttribute("msgtime");
-            timeAtt.Value = DateTime.Now.ToString("dd-MMM-yyyy") + " " + DateTime.Now.ToShortTimeString();
-            newMsg.Attributes.Append(timeAtt);
+                XmlAttribute timeAtt= doc.CreateAttribute("msgtime");
+                timeAtt.Value = DateTime.Now.ToString("dd-MMM-yyyy") + " " + DateTime.Now.ToShortTimeString();
+                newMsg.Attributes.Append(timeAtt);
 
-            XmlAttribute rinvAtt = doc.CreateAttribute("rinvite");
-            rinvAtt.Value = "no";
-            if (isPRoomInv)
-            {
-                rinvAtt.Value = "yes";
+                XmlAttribute rinvAtt = doc.CreateAttribute("rinvite");
+                rinvAtt.Value = "no";
+                if (isPRoomInv)
+                {
+                    rinvAtt.Value = "yes";
+                }
+                newMsg.Attributes.Append(rinvAtt);
+
+                XmlAttribute newRmAtt = doc.CreateAttribute("newroom");
+                newRmAtt.Value = "";
+                if (isPRoomInv)
+                {
+                    newRmAtt.Value = newRoom;
+                }
+                newMsg.Attributes.Append(newRmAtt);
+
+                XmlAttribute fColorAtt = doc.CreateAttribute("fcolor");
+                fColorAtt.Value = fColor;
+                newMsg.Attributes.Append(fColorAtt);
+
+                newMsg.InnerText = msg;
+                msgNode.AppendChild(newMsg);
+
+                doc.Save(roomFile);
             }
-            newMsg.Attributes.Append(rinvAtt);
-
-            XmlAttribute newRmAtt = doc.CreateAttribute("newroom");
-            newRmAtt.Value = "";
-            if (isPRoomInv)
-            {
-                newRmAtt.Value = newRoom;
-            }
-            newMsg.Attributes.Append(newRmAtt);
-
-            XmlAttribute fColorAtt = doc.CreateAttribute("fcolor");
-            fColorAtt.Value = fColor;
-            newMsg.Attributes.Append(fColorAtt);
-
-            newMsg.InnerText = msg;
-            msgNode.AppendChild(newMsg);
-
-            doc.Save(roomFile);
         }
 
         //Removes the temporary rooms: the private rooms that everybody has left

@@ -37,43 +37,46 @@ namespace galtaVan
 
         public bool doLocalClean(string userId, string roomFile)
         {
-            XmlDocument doc = new XmlDocument();
-            doc.Load(roomFile);
-            XmlNode rootNode = doc.DocumentElement;
-            rootNode.Attributes["rtimestamp"].InnerText = DateTime.Now.ToString();
-            
-            XmlNodeList usersLst = rootNode.SelectNodes("//room/users/userInfo");
-
-            for (int i = 0; usersLst.Item(i) != null; i++)
+            lock (chatShared.roomLock)
             {
-                if (usersLst.Item(i)["uid"].InnerText == userId)
+                XmlDocument doc = new XmlDocument();
+                doc.Load(roomFile);
+                XmlNode rootNode = doc.DocumentElement;
+                rootNode.Attributes["rtimestamp"].InnerText = DateTime.Now.ToString();
+            
+                XmlNodeList usersLst = rootNode.SelectNodes("//room/users/userInfo");
+
+                for (int i = 0; usersLst.Item(i) != null; i++)
                 {
-                    //Reset the user to the current access time 
-                    usersLst.Item(i)["accesstm"].InnerText = DateTime.Now.ToString();
-                    //Set the user to active
-                    usersLst.Item(i)["ustatus"].InnerText = "active";
-                }
-                else
-                {
-                    //Checking for the users that could be inactive
-                    if (usersLst.Item(i)["ustatus"].InnerText == "active")
+                    if (usersLst.Item(i)["uid"].InnerText == userId)
                     {
-                        //Getting the access time for the user
-                        string accTime = usersLst.Item(i)["accesstm"].InnerText;
-                        DateTime dtAcc = Convert.ToDateTime(accTime);
-                        DateTime dtNow = System.DateTime.Now;
-                        TimeSpan tsSecs = new TimeSpan(0, 0, 0, 20);
-                        dtAcc = dtAcc.Add(tsSecs);
-                        
-                        //20 sec delay and change the user to inactive
-                        if (dtNow > dtAcc)
+                        //Reset the user to the current access time 
+                        usersLst.Item(i)["accesstm"].InnerText = DateTime.Now.ToString();
+                        //Set the user to active
+                        usersLst.Item(i)["ustatus"].InnerText = "active";
+                    }
+                    else
+                    {
+                        //Checking for the users that could be inactive
+                        if (usersLst.Item(i)["ustatus"].InnerText == "active")
                         {
-                            usersLst.Item(i)["ustatus"].InnerText = "disabled";
+                            //Getting the access time for the user
+                            string accTime = usersLst.Item(i)["accesstm"].InnerText;
+                            DateTime dtAcc = Convert.ToDateTime(accTime);
+                            DateTime dtNow = System.DateTime.Now;
+                            TimeSpan tsSecs = new TimeSpan(0, 0, 0, 20);
+                            dtAcc = dtAcc.Add(tsSecs);
+                        
+                            //20 sec delay and change the user to inactive
+                            if (dtNow > dtAcc)
+                            {
+                                usersLst.Item(i)["ustatus"].InnerText = "disabled";
+                            }
                         }
                     }
                 }
+                doc.Save(roomFile);
             }
-            doc.Save(roomFile);
             
             return true;
         }

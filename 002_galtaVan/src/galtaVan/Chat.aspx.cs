@@ -60,13 +60,14 @@ namespace galtaVan
             dataDir = nDxmlFileLocation + "amData/";
             configFile = dataDir + "seed/config.config";
 
-            if (Request.QueryString.Get("uid") != null)
+            //The user is the one who logged in this session
+            if (Request.QueryString.Get("uid") != null && Request.QueryString.Get("uid") == (string)Session["uid"])
             {
                 userId = Request.QueryString.Get("uid");
             }
             else
             {
-                Response.Redirect("error.aspx?err=user parameter missing.");
+                Response.Redirect("error.aspx?err=user parameter missing or not logged in.");
             }
 
             if (Request.QueryString.Get("rid") != null)

@@ -57,7 +57,7 @@ namespace galtaVan
 				//create a new private room
 				string privRoom=userId+" private room";
 				string privRoomFile=msgDir + roomId + ".xml";
-				if(isInFolder(privRoomFile,msgDir))
+				if(userId==(string)Session["uid"] && isInFolder(privRoomFile,msgDir))
 				{
 					string createRoomId=xlib.createRoom(privRoom,roomsFile,userId,roomId,true);
 					if(createRoomId!="idTaken")
@@ -143,6 +143,10 @@ namespace galtaVan
 
 		protected void btnCreateRoom_Click(object sender, System.EventArgs e)
 		{
+			if(!Page.IsValid)
+			{
+				return;
+			}
 			string roomName=txtRoomName.Text.Trim();
 			
 			if(roomName.Length <=0)

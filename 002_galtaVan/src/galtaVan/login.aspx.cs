@@ -233,6 +233,7 @@ namespace galtaVan
 			if (@result == "ok")
 			{
 				roomURL = "chat.aspx?ctype=" +ctype+ "&rid=" +roomId+ "&rname=" +roomName+ "&uid=" +userId;
+				Session["uid"] = userId;
 				Server.Transfer(roomURL);
 			}
 			if (@result == "mustRegister")
@@ -295,6 +296,7 @@ namespace galtaVan
 
 
 					roomURL = "chat.aspx?ctype=" +ctype+ "&rid=" +roomId+ "&rname=" +roomName+ "&uid=" +userId;
+					Session["uid"] = userId;
 					Server.Transfer(roomURL);
 					break;				
 				case (int)chatStates.valEmpty :
@@ -330,6 +332,7 @@ namespace galtaVan
 				case (int)chatStates.valOk :
 
 					roomURL = "chat.aspx?ctype=" +ctype+ "&rid=" +roomId+ "&rname=" +roomName+ "&uid=" +userId;
+					Session["uid"] = userId;
 					Server.Transfer(roomURL);
 					break;				
 				case (int)chatStates.valEmpty :

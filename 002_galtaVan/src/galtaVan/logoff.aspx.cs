@@ -27,7 +27,11 @@ namespace galtaVan
 				pvRoom=Request.QueryString.Get("pvroom");
 			}			
 			
-			cls.doLogoff(userId,userRoom,pvRoom,dataDir,"disabled");
+			//Only the user who logged in this session logs off
+			if(userId!=null && userId==(string)Session["uid"])
+			{
+				cls.doLogoff(userId,userRoom,pvRoom,dataDir,"disabled");
+			}
 			string logRedirect=null;
 			
 			logRedirect="login.aspx";

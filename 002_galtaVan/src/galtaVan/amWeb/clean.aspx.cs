@@ -20,7 +20,7 @@ namespace galtaVan.amWeb
 					string dataDir=System.Web.HttpContext.Current.Request.PhysicalApplicationPath+"amData/";	
 					
 					string userId=null;
-					if(Request.QueryString.Get("uid")!=null)
+					if(Request.QueryString.Get("uid")!=null && Request.QueryString.Get("uid")==(string)Session["uid"])
 					{
 						userId=Request.QueryString.Get("uid");
 					}
