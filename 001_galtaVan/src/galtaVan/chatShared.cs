@@ -197,8 +197,10 @@ namespace galtaVan
         //The password's salted PBKDF2 hash, saved as pbkdf2:salt:hash
         private string passHash(string userPass, string salt)
         {
-            Rfc2898DeriveBytes hash = new Rfc2898DeriveBytes(userPass, System.Text.Encoding.UTF8.GetBytes(salt), 10000);
-            return "pbkdf2:" + salt + ":" + Convert.ToBase64String(hash.GetBytes(32));
+            using (Rfc2898DeriveBytes hash = new Rfc2898DeriveBytes(userPass, System.Text.Encoding.UTF8.GetBytes(salt), 10000))
+            {
+                return "pbkdf2:" + salt + ":" + Convert.ToBase64String(hash.GetBytes(32));
+            }
         }
 
         public bool addUserToRoom(string userId, string roomId, string dataDir)
