@@ -1,9 +1,9 @@
 #!/usr/bin/env bash
 # Starts the chat site under Mono's ASP.NET FastCGI host behind nginx.
-# Usage: ./start.sh [site-folder] [port]   (defaults: 002_galtaVan/src 8080)
+# Usage: ./start.sh [site-folder] [port]   (defaults: galtaVan 8080)
 set -eu
 here=$(cd "$(dirname "$0")" && pwd)
-site=$(cd "${1:-$here/002_galtaVan/src}" && pwd)
+site=$(cd "${1:-$here/galtaVan}" && pwd)
 port=${2:-8080}
 
 if [ ! -f "$site/bin/galtaVan.dll" ]; then

@@ -19,7 +19,7 @@ namespace galtaVan.Tests
             Directory.CreateDirectory(dataDir + "msg/msgArchive");
             roomsFile = dataDir + "seed/rooms.config";
             configFile = dataDir + "seed/config.config";
-            File.Copy(Path.Combine(SiteFixture.Repo(), "002_galtaVan/src/amData/seed/config.config"), configFile);
+            File.Copy(Path.Combine(SiteFixture.Repo(), "galtaVan/amData/seed/config.config"), configFile);
             fm.createRoomsFile(roomsFile);
         }
 

@@ -25,7 +25,7 @@ namespace galtaVan.Tests
         {
             string repo = Repo();
             Site = Path.Combine(Path.GetTempPath(), "galtaVanSite" + Guid.NewGuid().ToString("N"));
-            Copy(Path.Combine(repo, "002_galtaVan/src"), Site);
+            Copy(Path.Combine(repo, "galtaVan"), Site);
             foreach (string f in Directory.GetFiles(Path.Combine(Site, "amData"), "*.*", SearchOption.AllDirectories))
                 if (f.EndsWith(".xml") || f.EndsWith("rooms.config") || f.EndsWith("users.config"))
                     File.Delete(f);
