@@ -42,27 +42,27 @@ using System.Text;
             s.Append("Room: <b>" + HttpUtility.HtmlEncode(roomName) + "</b><br>");
             s.Append("Date: " + DateTime.Now.ToString() + "<br>");
             s.Append("----------------------------------------------------------<br>");
-            string mm,myString,myImg,mySmiley;
+            string msgHtml,before,after,smiley;
             int delimPos;
 
             foreach(string myMsg in msgArray) 
             {
-                mm = myMsg;
+                msgHtml = myMsg;
                 for (int i=0;i<myMsg.Length;i++)
                 {
                
-                    delimPos = mm.IndexOf("#", 0);
-                    if (delimPos >= 0 && delimPos + 4 <= mm.Length)
+                    delimPos = msgHtml.IndexOf("#", 0);
+                    if (delimPos >= 0 && delimPos + 4 <= msgHtml.Length)
                     {
-                        if (delimPos == 0) myString = "";
-                        else myString = mm.Substring(0,delimPos);
-                        mySmiley = mm.Substring(delimPos + 1,2);
-                        myImg = mm.Substring(delimPos + 4);
-                        mm = myString + "<img src='../amPics/img/emot/emot" + mySmiley + ".gif'>" + myImg;
+                        if (delimPos == 0) before = "";
+                        else before = msgHtml.Substring(0,delimPos);
+                        smiley = msgHtml.Substring(delimPos + 1,2);
+                        after = msgHtml.Substring(delimPos + 4);
+                        msgHtml = before + "<img src='../amPics/img/emot/emot" + smiley + ".gif'>" + after;
                     }
                     else i = myMsg.Length;
                 }
-                s.Append(mm + "<br>");  
+                s.Append(msgHtml + "<br>");  
             }
             return s.ToString();
         }

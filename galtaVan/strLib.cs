@@ -202,20 +202,19 @@ public class strLib
 
         char[] stream = strSource.ToCharArray();
         
-        int var = 0;
+        int code = 0;
         for (int i = 0; i < strLen; i++)
         {
-            var = stream[i];
+            code = stream[i];
 
-            if ((var % 2) == 0)
-                var += 1;
+            if ((code % 2) == 0)
+                code += 1;
             else
-                var -= 1;
+                code -= 1;
 
-            stream[i] = Convert.ToChar(var);
+            stream[i] = Convert.ToChar(code);
         }
-        string strTest = new string(stream);
-        return strTest;
+        return new string(stream);
     }
 
     //-------------------------

@@ -55,9 +55,9 @@ namespace galtaVan
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            string nDxmlFileLocation = System.Web.HttpContext.Current.Request.PhysicalApplicationPath;
+            string appPath = System.Web.HttpContext.Current.Request.PhysicalApplicationPath;
 
-            dataDir = nDxmlFileLocation + "amData/";
+            dataDir = appPath + "amData/";
             configFile = dataDir + "seed/config.config";
 
             //The user is the one who logged in this session
@@ -263,7 +263,7 @@ namespace galtaVan
 
         public string getClientIP()
         {
-            return Request.ServerVariables["REMOTE_ADDR"].ToString();
+            return Request.ServerVariables["REMOTE_ADDR"];
         }
 
         public string getDefaultColor()

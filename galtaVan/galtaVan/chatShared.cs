@@ -38,16 +38,6 @@ namespace galtaVan
         {
         }
 
-        private static string xpathLiteral(string value)
-        {
-            value = value ?? "";
-            if (!value.Contains("'"))
-                return "'" + value + "'";
-            if (!value.Contains("\""))
-                return "\"" + value + "\"";
-            return "concat('" + value.Replace("'", "',\"'\",'") + "')";
-        }
-
         public bool doFirstSetup(string chatDir)
         { 
           string configFile = chatDir+"amData/seed/config.config";
@@ -67,8 +57,7 @@ namespace galtaVan
               fm.createUsersFile(usersFile);
           }
 
-          string retVal = null;
-          retVal = xlib.updateConfigValue("siteState", "loginReq", configFile);
+          string retVal = xlib.updateConfigValue("siteState", "loginReq", configFile);
           if (retVal == null)
               return false;
           
@@ -102,22 +91,22 @@ namespace galtaVan
         public int doRegister(string userId, string userPass, string userEmail, string usersFile, string userIP)
         {
             
-            //Return 1 if any field is empty
+            //Return valEmpty if any field is empty
             if (userId.Length == 0 || userPass.Length == 0 || userEmail.Length == 0)
             {
-                return 1;
+                return (int)chatStates.valEmpty;
             }
 
             XmlDocument doc = new XmlDocument();
             doc.Load(usersFile);
             XmlNode rootNode = doc.DocumentElement;
 
-            //Return 2 if user already exists
-            XmlNode selectedNode = rootNode.SelectSingleNode("descendant::user[name=" + xpathLiteral(userId) + "]");
+            //Return valTaken if user already exists
+            XmlNode selectedNode = rootNode.SelectSingleNode("descendant::user[name=" + xmlLib.xpathLiteral(userId) + "]");
 
             if (selectedNode != null)
             {
-                return 2;
+                return (int)chatStates.valTaken;
             }
 
             XmlNode newUser = doc.CreateNode(XmlNodeType.Element, "user", "");
@@ -143,7 +132,7 @@ namespace galtaVan
             doc.Save(usersFile);
 
             //We are here, everything is OK
-            return 0;
+            return (int)chatStates.valOk;
         }
 
         public string checkLogin(string userId, string userPass, string usersFile)
@@ -151,21 +140,21 @@ namespace galtaVan
             XmlDocument doc = new XmlDocument();
             doc.Load(usersFile);
             XmlNode rootNode = doc.DocumentElement;
-            XmlNode selectedNode = rootNode.SelectSingleNode("descendant::user[name=" + xpathLiteral(userId) + "]");
+            XmlNode selectedNode = rootNode.SelectSingleNode("descendant::user[name=" + xmlLib.xpathLiteral(userId) + "]");
 
             //Testing if the username is on the database
             if (selectedNode != null)
             {
                 //Extracting the password
-                string xmlPass = selectedNode["pass"].InnerText.ToString();
-                string usrStatus = selectedNode["ustatus"].InnerText.ToString();
-                string xmlIP = selectedNode["IP"].InnerText.ToString();
+                string xmlPass = selectedNode["pass"].InnerText;
+                string usrStatus = selectedNode["ustatus"].InnerText;
+                string xmlIP = selectedNode["IP"].InnerText;
 
                 //Verify if that IP has any forbidden users
-                XmlNode selectedIPNode = rootNode.SelectSingleNode("descendant::user[IP=" + xpathLiteral(xmlIP) + " and ustatus='forbid']");
+                XmlNode selectedIPNode = rootNode.SelectSingleNode("descendant::user[IP=" + xmlLib.xpathLiteral(xmlIP) + " and ustatus='forbid']");
                 if (selectedIPNode != null)
                 {
-                    string ipUsrStatus = selectedIPNode["ustatus"].InnerText.ToString();
+                    string ipUsrStatus = selectedIPNode["ustatus"].InnerText;
                     if (ipUsrStatus == "forbid")
                     {
                         return "forbid";
@@ -302,9 +291,7 @@ namespace galtaVan
             string privRoomFile = dataDir + "msg/" + pvRoomId + ".xml";
             if (fm.isFileThere(privRoomFile))
             {
-                bool isEmpty = true;
-                isEmpty = xlib.isRoomEmpty(privRoomFile);
-                if (isEmpty)
+                if (xlib.isRoomEmpty(privRoomFile))
                 {
                     xlib.deleteWholeRoom(privRoomFile, pvRoomId, roomsFile);
                 }
@@ -331,9 +318,9 @@ namespace galtaVan
                 nameAtt.Value = userId;
                 newMsg.Attributes.Append(nameAtt);
 
-                XmlAttribute frindAtt = doc.CreateAttribute("friend");
-                frindAtt.Value = friendId;
-                newMsg.Attributes.Append(frindAtt);
+                XmlAttribute friendAtt = doc.CreateAttribute("friend");
+                friendAtt.Value = friendId;
+                newMsg.Attributes.Append(friendAtt);
             
                 XmlAttribute timeAtt= doc.CreateAttribute("msgtime");
                 timeAtt.Value = DateTime.Now.ToString("dd-MMM-yyyy") + " " + DateTime.Now.ToShortTimeString();
@@ -386,7 +373,6 @@ namespace galtaVan
         public void doUsrOptions(string userRoom, string userId, string friend, string action, string dataDir, string newRoom)
         {
             string usersFile;
-            string logoffAct;
             if (action == "ignore")
             {
                 xlib.doIgnore(friend, userId, userRoom, dataDir);
@@ -403,8 +389,7 @@ namespace galtaVan
                 xlib.setUserStatus(friend, usersFile, "forbid");
 
                 //log off user from current room.
-                logoffAct = "forbid";
-                doLogoff(friend, userRoom, "", dataDir, logoffAct);
+                doLogoff(friend, userRoom, "", dataDir, "forbid");
             }
 
             if (action == "rPrivate")

@@ -219,10 +219,7 @@ namespace galtaVan
 
 		public string writeCSS()
 		{
-			string css=null;
-			css="rooms.css";
-					
-			return("<LINK href='../amPics/css/" +css+"' rel='stylesheet'>");
+			return("<LINK href='../amPics/css/rooms.css' rel='stylesheet'>");
 		}
 
 		protected void btnClean_Click(object sender, System.EventArgs e)

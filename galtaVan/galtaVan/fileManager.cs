@@ -56,8 +56,7 @@ namespace galtaVan
 
         public bool createRoomFile(string roomName, string fullFileName, string roomOwner, bool isPrivate)
         {
-            string newInnerXml = null; 
-            newInnerXml = "<users></users><ignored></ignored>";
+            string newInnerXml = "<users></users><ignored></ignored>";
 
             XmlDocument doc = new XmlDocument();
             string docStr = "<?xml version='1.0' encoding='utf-8'?><room roomName='' private='' rowner='' rtimestamp='nothing'> " +

@@ -88,8 +88,7 @@ namespace galtaVan
 			
 			if (siteState == "isNew")
 			{
-				string t = "setup.aspx?type=first&uid=admin";
-				Server.Transfer(t);
+				Server.Transfer("setup.aspx?type=first&uid=admin");
 			}
 			if (Request.QueryString.Get("ctype") != null)
 			{
@@ -187,8 +186,7 @@ namespace galtaVan
 			lbRooms.Items.Clear();
 
 			//fills list box lbRooms with items of rooms
-			string @field = "rnamecount" ;
-			ArrayList myRoomsArray = xlib.readRooms(roomsFile, @field, dataDir);
+			ArrayList myRoomsArray = xlib.readRooms(roomsFile, "rnamecount", dataDir);
 			lbRooms.DataSource = myRoomsArray;
 			lbRooms.DataBind();
 			if(lbRooms.Items.Count>0) 
@@ -197,9 +195,9 @@ namespace galtaVan
 			}
 		}
 
-		private string getRoomData(int index, string @field)
+		private string getRoomData(int index, string field)
 		{
-			ArrayList roomsArray = xlib.readRooms(roomsFile, @field, dataDir); 
+			ArrayList roomsArray = xlib.readRooms(roomsFile, field, dataDir); 
 			//The room list hides the private rooms: skip them
 			ArrayList roomIds = xlib.readRooms(roomsFile, "rid", dataDir);
 			for (int i = 0; i <= index; i++)
@@ -208,12 +206,12 @@ namespace galtaVan
 		}
 		public string writeCSS()
 		{
-			string st = "";
-			if (bannerAndFooter == "yes") st = "login.css";
-			if (bannerAndFooter == "no") st = "loginNoBF.css";
-			if (isMini == "yes") st = "loginMini.css";
+			string css = "";
+			if (bannerAndFooter == "yes") css = "login.css";
+			if (bannerAndFooter == "no") css = "loginNoBF.css";
+			if (isMini == "yes") css = "loginMini.css";
 
-			return "<LINK href='../amPics/css/"+st+"' rel='stylesheet'>";
+			return "<LINK href='../amPics/css/"+css+"' rel='stylesheet'>";
 		}
 		private void checkLogin(string userId, string userPass)
 		{
@@ -228,30 +226,30 @@ namespace galtaVan
 
 			string roomId = getRoomData(roomIndex, "rid");
 			string roomName = getRoomData(roomIndex, "rname");
-			string @result = cls.checkLogin(userId, userPass, usersFile);
+			string result = cls.checkLogin(userId, userPass, usersFile);
 			
-			if (@result == "ok")
+			if (result == "ok")
 			{
 				roomURL = "chat.aspx?ctype=" +ctype+ "&rid=" +roomId+ "&rname=" +roomName+ "&uid=" +userId;
 				Session["uid"] = userId;
 				Server.Transfer(roomURL);
 			}
-			if (@result == "mustRegister")
+			if (result == "mustRegister")
 			{
 				lbAccess.Visible = true;
 				lbAccess.Text = "Wrong user name. Please try again or register";
 			}
-			if (@result == "noPass")
+			if (result == "noPass")
 			{
 				lbAccess.Visible = true;
 				lbAccess.Text = "Wrong password. Try again";
 			}
-			if (@result == "forbid")
+			if (result == "forbid")
 			{
 				lbAccess.Visible = true;
 				lbAccess.Text = "You are not allowed to use this chat. Please contact customer support";
 			}
-			if (@result == "error")
+			if (result == "error")
 			{
 				lbAccess.Visible = true;
 				lbAccess.Text = "Unexpeced error. Try again";
@@ -269,7 +267,7 @@ namespace galtaVan
 
 			string userId = txtNewuserid.Text.Trim();
 			string userPass = txtNewpassword.Text.Trim();
-			string userIp= Request.ServerVariables["REMOTE_ADDR"].ToString();
+			string userIp= Request.ServerVariables["REMOTE_ADDR"];
 			string roomURL;
 			
 			if(lbRooms.Items.Count <= 0) 
@@ -281,14 +279,14 @@ namespace galtaVan
 
 			string roomId = getRoomData(roomIndex, "rid");
 			string roomName = getRoomData(roomIndex, "rname");
-			int isspecial = cls.doRegister(userId,
+			int regResult = cls.doRegister(userId,
 											userPass,
 											txtNewemail.Text.Trim(),
 											usersFile,
 											userIp
 										   );
 			
-			switch (isspecial)
+			switch (regResult)
 			{
 				//Validation success!
 				case (int)chatStates.valOk :
@@ -314,19 +312,19 @@ namespace galtaVan
 		{
 			string userId = txtNick.Text.Trim();
 			string userPass = "noChatPassRequired";
-			string userIp= Request.ServerVariables["REMOTE_ADDR"].ToString();
+			string userIp= Request.ServerVariables["REMOTE_ADDR"];
 			string roomURL;
 			string roomId = getRoomData(0, "rid");
 			string roomName = getRoomData(0, "rname");
 
-			int isspecial = cls.doRegister(userId,
+			int regResult = cls.doRegister(userId,
 											userPass,
 											"noChatEmailRequired",
 											usersFile,
 											userIp
 										   );
 			
-			switch (isspecial)
+			switch (regResult)
 			{
 				//Validation success!
 				case (int)chatStates.valOk :
@@ -348,20 +346,18 @@ namespace galtaVan
 
 		protected void btnAdminLogin_Click(object sender, System.EventArgs e)
 		{
-			string a = xlib.getConfigValue("siteState",configFile);
-			if (a == "isNew")
+			if (xlib.getConfigValue("siteState",configFile) == "isNew")
 			{
-				string t = "setup.aspx?type=first&uid=admin";
-				Server.Transfer(t);
+				Server.Transfer("setup.aspx?type=first&uid=admin");
 			}
 
 			string aId = txtAdmin.Text.Trim();
 			string aPass = txtAdminPass.Text.Trim();
-			string aux = xlib.getConfigValue("adminId",configFile);
-			string aux2 = xlib.getConfigValue("adminPass",configFile);
-			if ((aId == aux) && (aPass == aux2))
+			string adminId = xlib.getConfigValue("adminId",configFile);
+			string adminPass = xlib.getConfigValue("adminPass",configFile);
+			if ((aId == adminId) && (aPass == adminPass))
 			{
-				Server.Transfer("setup.aspx?uid="+ aux);
+				Server.Transfer("setup.aspx?uid="+ adminId);
 			}
 			else
 			{

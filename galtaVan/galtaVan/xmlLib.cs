@@ -25,7 +25,7 @@ namespace galtaVan
             
         }
 
-        private static string xpathLiteral(string value)
+        internal static string xpathLiteral(string value)
         {
             value = value ?? "";
             if (!value.Contains("'"))
@@ -86,10 +86,8 @@ namespace galtaVan
         {
             ArrayList rooms = this.readRooms(roomsFile, "rid", "");
 
-            string roomId = null;
-            foreach (string rm in rooms)
+            foreach (string roomId in rooms)
             {
-                roomId = rm.ToString();
                 string roomTimestamp = getRoomParam(roomId, dataDir, "rtimestamp");
                 if (roomTimestamp != "nothing")
                 {

@@ -31,13 +31,13 @@ namespace galtaVan.amWeb
 						userRoom=Request.QueryString.Get("room");
 					}													
 
-					string sc=null;
+					string scope=null;
 					if(Request.QueryString.Get("scope")!=null)
 					{
-						sc=Request.QueryString.Get("scope");
+						scope=Request.QueryString.Get("scope");
 					}
 					
-					if(cls.doUpdateTimestamp(userId,userRoom,sc,dataDir)==false)
+					if(cls.doUpdateTimestamp(userId,userRoom,scope,dataDir)==false)
 					{
 						Response.Redirect("error.aspx?err=Error:Cannot update timestamp. Please check the Read/Write access on rooms file");
 					}
